@@ -67,6 +67,9 @@ namespace Belvitra.Droid
 
         void CreateNotificationChannel()
         {
+            // Android 8 and later show a notification only on a channel created first.
+            var channel = new NotificationChannel("Default", "Default", NotificationImportance.Default);
+            ((NotificationManager)GetSystemService(NotificationService)).CreateNotificationChannel(channel);
         }
     }
 }

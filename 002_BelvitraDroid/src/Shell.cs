@@ -65,7 +65,7 @@ namespace Belvitra.Droid
 
         public override Fragment OnCreateNavigationService()
         {
-            var ns = (FragmentNavigationService)App.Container.Resolve<INavigationService>();
+            var ns = (FragmentNavigationService)Core.App.Container.Resolve<INavigationService>();
 
             ns.SetAnimations(Resource.Animation.animationSlideInLeft, Resource.Animation.animationSlideOutLeft,
                 Resource.Animation.animationSlideInRight, Resource.Animation.animationSlideOutRight);
@@ -74,7 +74,8 @@ namespace Belvitra.Droid
             .Configure("LineDetails", typeof(LineDetails))
             .Configure("StationDetails", typeof(StationDetails))
             .Configure("OASANews", typeof(OASANews))
-            .Configure("Settings", typeof(Settings));
+            .Configure("Settings", typeof(Settings))
+            .Configure("StrikeCalendar", typeof(StrikeCalendar));
 
             // Subscribed before OnLaunchAsync navigates to Home, so the first page also updates
             // the favourites button.
@@ -111,13 +112,16 @@ namespace Belvitra.Droid
                 case Resource.Id.oasa_news:
                     NavigationService.NavigateTo("OASANews");
                     break;
+                case Resource.Id.strike_calendar:
+                    NavigationService.NavigateTo("StrikeCalendar");
+                    break;
                 case Resource.Id.opensource_developers:
                     await Launcher.OpenAsync("http://www.developers.example");
                     break;
                 case Resource.Id.clear_cache:
                     // An exception here escapes this async void handler, and the drawer then stays
                     // open.
-                    await App.Container.Resolve<IStorageCache>().ClearCache();
+                    await Core.App.Container.Resolve<IStorageCache>().ClearCache();
                     DialogueMessage(new Dialog(NotificationResources.CacheCleared));
                     break;
                 case Resource.Id.settings:
@@ -218,7 +222,7 @@ namespace Belvitra.Droid
             base.OnRequestPermissionsResult(requestCode, permissions, grantResults);
         }
 
-        public override IGestureService OnCreateGestureService() => App.Container.Resolve<IGestureService>();
+        public override IGestureService OnCreateGestureService() => Core.App.Container.Resolve<IGestureService>();
 
         /// <summary>
         /// Each access looks the view up again with FindViewById.

@@ -78,8 +78,8 @@ namespace Belvitra.Core.ViewModels
         public void StartUpdate()
         {
             // StartUpdate starts only one refresh loop; calling it again leaves the running loop
-            // alone.
-            if (UpdateTask == null)
+            // alone, and a loop that ended on leaving the page is started again.
+            if (UpdateTask == null || UpdateTask.IsCompleted)
                 UpdateTask = Update();
         }
 

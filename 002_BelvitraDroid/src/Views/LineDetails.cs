@@ -129,6 +129,15 @@ namespace Belvitra.Droid.Views
 						holder.FindCachedViewById<Android.Widget.TextView>(Resource.Id.description).Text = item.Time;
 					}, Resource.Layout.simple_list_item);
 
+				// Each list scrolls to the departure that the view model preselects.
+				VM.PropertyChanged += (s, e) =>
+				{
+					if (e.PropertyName == nameof(VM.StartPointSelectedItem))
+						StartPointRv.ScrollToPosition(VM.StartPointTimes.IndexOf(VM.StartPointSelectedItem));
+					else if (e.PropertyName == nameof(VM.EndPointSelectedItem))
+						EndPointRv.ScrollToPosition(VM.EndPointTimes.IndexOf(VM.EndPointSelectedItem));
+				};
+
 			}
 
 			public override Android.Views.View OnCreateView(Android.Views.LayoutInflater inflater, Android.Views.ViewGroup container, Android.OS.Bundle savedInstanceState)

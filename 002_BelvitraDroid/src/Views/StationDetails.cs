@@ -52,6 +52,9 @@ namespace Belvitra.Droid.Views
 			BusesRv.SetLayoutManager(new LinearLayoutManager(Context));
 
 			BusesRv.SetAdapter(BusesRvAdapter);
+			var lastUpdated = root.FindViewById<Android.Widget.TextView>(Resource.Id.lastUpdated);
+			lastUpdated.CreateBinding(VM, () => VM.LastTimeUpdated, () => lastUpdated.Text);
+			root.FindViewById<Android.Widget.Button>(Resource.Id.openMap).Click += async (s, e) => await VM.OpenMapCommand();
 			// Sets loading on every view creation; clearing it is left to other code.
 			SimpleMessenger.Default.Send(new Loading(true));
 			return root;

@@ -89,6 +89,11 @@ namespace Belvitra.Core.ViewModels.Controls
             }
         }
 
+        /// <summary>
+        /// Export and Import use favorites.json in the Personal folder, beside the database.
+        /// </summary>
+        static string FavoritesFile => System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "favorites.json");
+
         private RelayCommand _ExportCommand;
 
         /// <summary>
@@ -113,7 +118,7 @@ namespace Belvitra.Core.ViewModels.Controls
                         var strbyte = System.Text.Encoding.UTF8.GetBytes(str);
 
                         using (var inputStream = new System.IO.MemoryStream(strbyte))
-                        using (var outputStream = System.IO.File.Create(""))
+                        using (var outputStream = System.IO.File.Create(FavoritesFile))
                         {
                             inputStream.CopyTo(outputStream);
                         }
@@ -136,9 +141,21 @@ namespace Belvitra.Core.ViewModels.Controls
             {
                 return _ImportCommand
                     ?? (_ImportCommand = new RelayCommand(
-                    () =>
+                    async () =>
                     {
-                        
+                        // The file that Export writes; each line and stop not already kept is
+                        // added.
+                        if (!System.IO.File.Exists(FavoritesFile))
+                            return;
+                        var data = Newtonsoft.Json.JsonConvert.DeserializeAnonymousType(System.IO.File.ReadAllText(FavoritesFile),
+                            new { stops = new System.Collections.Generic.List<Stop>(), lines = new System.Collections.Generic.List<Line>() });
+                        foreach (var line in data.lines)
+                            if (!_favorites.Exists(line))
+                                await _favorites.AddToFavorites(line);
+                        foreach (var stop in data.stops)
+                            if (!_favorites.Exists(stop))
+                                await _favorites.AddToFavorites(stop);
+                        Update();
                     }));
             }
         }

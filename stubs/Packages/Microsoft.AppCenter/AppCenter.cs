@@ -1,0 +1,20 @@
+// Stand-in of Microsoft.AppCenter: an analytics service is not rebuilt; Start does nothing.
+using System;
+
+namespace Microsoft.AppCenter
+{
+    public static class AppCenter
+    {
+        public static void Start(string appSecret, params Type[] services) { }
+    }
+}
+
+namespace Microsoft.AppCenter.Analytics
+{
+    public class Analytics { }
+}
+
+namespace Microsoft.AppCenter.Crashes
+{
+    public class Crashes { }
+}
