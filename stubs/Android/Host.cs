@@ -111,7 +111,11 @@ namespace Android
 				case "menu": ((NavigationView)activity.ContentView.Find(v => v is NavigationView)).Select(Res.IdOf("@id/" + w[1])); break;
 				case "ok": Dialogs.Last().Press(true); break;
 				case "cancel": Dialogs.Last().Press(false); break;
-				case "back": activity.OnBackPressed(); break;
+				// As on Android, back closes the dialog on top first.
+				case "back":
+					if (Dialogs.Count > 0) Dialogs.RemoveAt(Dialogs.Count - 1);
+					else activity.OnBackPressed();
+					break;
 				default: throw new ArgumentException("unknown command " + w[0]);
 			}
 		}
@@ -179,12 +183,16 @@ namespace Android
 		static readonly BlockingCollection<Action> queue = new BlockingCollection<Action>();
 		static Thread thread;
 		static DateTime lastBusy = DateTime.Now;
-		static int running;
+		static int running, operations;
 
+		// Counts the async void methods begun on the UI thread (event handlers, navigation) that
+		// have not finished, so that idle waits for what they await.
 		class Context : SynchronizationContext
 		{
 			public override void Post(SendOrPostCallback d, object state) => Looper.Post(() => d(state));
 			public override void Send(SendOrPostCallback d, object state) => Looper.Send(() => d(state));
+			public override void OperationStarted() => Interlocked.Increment(ref operations);
+			public override void OperationCompleted() => Interlocked.Decrement(ref operations);
 		}
 
 		static void Loop()
@@ -250,7 +258,7 @@ namespace Android
 			if (error != null) throw error;
 		}
 
-		public static bool Quiet(int milliseconds) => queue.Count == 0 && running == 0 && (DateTime.Now - lastBusy).TotalMilliseconds > milliseconds;
+		public static bool Quiet(int milliseconds) => queue.Count == 0 && running == 0 && operations == 0 && (DateTime.Now - lastBusy).TotalMilliseconds > milliseconds;
 	}
 
 	// The app's resources: ids from its Resource class, the files from Resources/ beside it.
