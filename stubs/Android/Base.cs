@@ -62,7 +62,6 @@ namespace Android.Graphics
 		public static Color DarkGray => new Color(0xA9, 0xA9, 0xA9);
 		public static Color White => new Color(0xFF, 0xFF, 0xFF);
 		public static Color LightBlue => new Color(0xAD, 0xD8, 0xE6);
-		public override string ToString() => $"#{R:X2}{G:X2}{B:X2}";
 	}
 }
 

@@ -138,7 +138,6 @@ namespace Android.Widget
 
 	public class ImageButton : View
 	{
-		public ImageButton(Context context) : base(context) { }
 		public ImageButton(Context context, IAttributeSet attrs) : base(context, attrs) { }
 		internal override string Describe() => "button";
 	}
