@@ -31,8 +31,11 @@ namespace Android.Support.V7.Widget
 		// The row scrolled to is marked on the screen.
 		public void ScrollToPosition(int position) => scrolled = position;
 
+		// A new adapter makes its own rows; the old one is no longer listened to.
 		public void SetAdapter(Adapter adapter)
 		{
+			if (this.adapter != null) this.adapter.Changed -= Bind;
+			rows.Clear();
 			this.adapter = adapter;
 			adapter.Changed += Bind;
 			Bind();
