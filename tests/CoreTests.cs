@@ -67,6 +67,11 @@ namespace Belvitra.Tests
 
                 await App.SQL.Db.ExecuteAsync("UPDATE Cache SET Date = ? WHERE Key = ?", DateTime.Today.AddMonths(-1).Ticks, cache.Key);
                 Assert.False(await cache.DataExistsAsync<List<string>>());
+                // Age counts, not the calendar month: a year old is stale, 15 days old is fresh.
+                await App.SQL.Db.ExecuteAsync("UPDATE Cache SET Date = ? WHERE Key = ?", DateTime.Today.AddYears(-1).Ticks, cache.Key);
+                Assert.False(await cache.DataExistsAsync<List<string>>());
+                await App.SQL.Db.ExecuteAsync("UPDATE Cache SET Date = ? WHERE Key = ?", DateTime.Today.AddDays(-15).Ticks, cache.Key);
+                Assert.True(await cache.DataExistsAsync<List<string>>());
             }
             finally
             {
@@ -85,6 +90,12 @@ namespace Belvitra.Tests
             Assert.Equal("2006", (await ServerData.GetDataAsync<List<Route>>(url, default, cache, "test-server")).First().route_code);
             await App.SQL.Db.ExecuteAsync("UPDATE Cache SET SerializedData = ? WHERE Key = ?", "[{\"route_code\":\"cached\"}]", "test-server");
             Assert.Equal("cached", (await ServerData.GetDataAsync<List<Route>>(url, default, cache, "test-server")).Single().route_code);
+            // Two fetches at once through the shared storage each get their own key's data.
+            var other = "http://telematics.oasa.gr/api/?act=getRoutesForLine&p1=1220";
+            await ServerData.GetDataAsync<List<Route>>(other, default, cache, "test-server-2");
+            var both = await Task.WhenAll(ServerData.GetDataAsync<List<Route>>(url, default, cache, "test-server"), ServerData.GetDataAsync<List<Route>>(other, default, cache, "test-server-2"));
+            Assert.Equal("cached", both[0].Single().route_code);
+            Assert.Equal(2, both[1].Count);
 
             // The stand-in answers 404 here, so only the token ends the retries.
             using (var cts = new CancellationTokenSource(1500))
@@ -106,12 +117,15 @@ namespace Belvitra.Tests
         public async Task Favorites_AreKeptForANewInstance_AndRemovedById()
         {
             var line = new Line { line_id = "T1", line_code = "9" };
+            var other = new Line { line_id = "T2", line_code = "8" };
             var first = new Favorites();
             await Task.Delay(300);
             await first.AddToFavorites(line);
 
+            // Added right after construction, before the stored ones are read: both are kept, once.
             var second = new Favorites();
-            await Task.Delay(300);
+            await second.AddToFavorites(other);
+            Assert.Single(second.Lines, x => x.line_id == "T2");
             Assert.True(second.Exists(line));
             await second.RemoveFromFavorites(new Line { line_id = "T1" });
             Assert.False(second.Exists(line));
@@ -119,6 +133,8 @@ namespace Belvitra.Tests
             var third = new Favorites();
             await Task.Delay(300);
             Assert.False(third.Exists(line));
+            Assert.True(third.Exists(other));
+            await third.RemoveFromFavorites(other);
         }
     }
 }

@@ -109,6 +109,8 @@ namespace Belvitra.Tests
             var screen = app.Run("menu oasa_news");
             Assert.Contains("title: " + CodeResources.OasaNews, screen);
             Assert.Contains("[1] Στάση εργασίας", screen);
+            // The item without a link is left out and the others are listed once.
+            Assert.Contains("[2] Νέα στάση Καλλιθέα\nfavoritesDialogFab", screen);
             screen = app.Run("tap container 1");
             Assert.Matches(@"== dialog \[ok: Ok\] ==\nΤην Τετάρτη", screen);
             Assert.DoesNotContain("== dialog", app.Run("ok"));

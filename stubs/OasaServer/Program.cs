@@ -137,7 +137,9 @@ public static class OasaServer
 
 	static string Page(string content) => $"<html><body><div id=\"maincol1\"><div id=\"mboxcontent\">{content}</div></div></body></html>";
 
-	static string NewsList() => Page("<ul>" + string.Concat(News.Select((n, i) => $"<li><a href=\"news.php?id={i + 1}\">{WebUtility.HtmlEncode(S(n, "title"))}</a></li>")) + "</ul>");
+	// An item without text is listed without a link.
+	static string NewsList() => Page("<ul>" + string.Concat(News.Select((n, i) => n["text"] == null ? $"<li>{WebUtility.HtmlEncode(S(n, "title"))}</li>"
+		: $"<li><a href=\"news.php?id={i + 1}\">{WebUtility.HtmlEncode(S(n, "title"))}</a></li>")) + "</ul>");
 
 	static string Article(int id)
 	{

@@ -16,14 +16,15 @@ namespace Belvitra.Core.Services
         public List<Line> Lines { get; private set; }
         public List<Stop> Stops { get; private set; }
         public string Key { get; } = "Favorite";
+        readonly Task loaded;
 
         public Favorites()
         {
             Lines = new List<Line>();
             Stops = new List<Stop>();
             // The load is started but not awaited, so the lists can be read while still empty and
-            // filled in afterwards.
-            ReadData().ConfigureAwait(false);
+            // filled in afterwards; adding and removing wait for it.
+            loaded = ReadData();
         }
         
         /// <summary>
@@ -32,18 +33,21 @@ namespace Belvitra.Core.Services
         /// </summary>
         public async Task AddToFavorites(Line Line)
         {
+            await loaded;
             Lines.Add(Line);
             await WriteData();
         }
 
         public async Task AddToFavorites(Stop Stop)
         {
+            await loaded;
             Stops.Add(Stop);
             await WriteData();
         }
 
         public async Task RemoveFromFavorites(Line Line)
         {
+            await loaded;
             // Matches by line_id rather than by reference, since stored items are deserialized
             // copies.
             Lines?.Remove(Lines?.Find(x => x.line_id == Line.line_id));
@@ -52,6 +56,7 @@ namespace Belvitra.Core.Services
 
         public async Task RemoveFromFavorites(Stop Stop)
         {
+            await loaded;
             Stops?.Remove(Stops?.Find(x => x.StopCode == Stop.StopCode));
             await WriteData();
         }

@@ -48,12 +48,21 @@ namespace Belvitra.Core.Services
         {
             var url = "http://telematics.oasa.gr/api/?act=webGetLinesWithMLInfo";
             var cache = StorageCache;
-            cache.Key = "webGetLinesWithMLInfo";
-
-            if (await cache.DataExistsAsync<List<Line>>().ConfigureAwait(false))
+            // The shared storage is held while its Key is set and used, as in ServerData.
+            await ServerData.StorageLock.WaitAsync().ConfigureAwait(false);
+            try
             {
-                Lines = cache.GetCachedData<List<Line>>();
-                return Lines;
+                cache.Key = "webGetLinesWithMLInfo";
+
+                if (await cache.DataExistsAsync<List<Line>>().ConfigureAwait(false))
+                {
+                    Lines = cache.GetCachedData<List<Line>>();
+                    return Lines;
+                }
+            }
+            finally
+            {
+                ServerData.StorageLock.Release();
             }
 
             // The server can list the same line_id more than once; only the first entry for each
@@ -64,7 +73,16 @@ namespace Belvitra.Core.Services
                .GroupBy(x => x.line_id)
                .Select(x => x.First())
                .ToList();
-            await StorageCache.CacheDataAsync(Lines).ConfigureAwait(false);
+            await ServerData.StorageLock.WaitAsync().ConfigureAwait(false);
+            try
+            {
+                cache.Key = "webGetLinesWithMLInfo";
+                await StorageCache.CacheDataAsync(Lines).ConfigureAwait(false);
+            }
+            finally
+            {
+                ServerData.StorageLock.Release();
+            }
 
             return Lines;
         }

@@ -19,7 +19,7 @@ namespace Belvitra.Core.Services
             bool success = false;
             var web = new HtmlWeb();
             var News = new List<NewsData>();
-            // Retries with no delay until it succeeds or the token is cancelled; any error,
+            // Retries every 500 ms until it succeeds or the token is cancelled; any error,
             // including a page layout change, leads to another request.
             while (!success)
             {
@@ -27,6 +27,8 @@ namespace Belvitra.Core.Services
                     return News;
                 try
                 {
+                    // Each try starts the list anew, so items of a failed try are not kept twice.
+                    News.Clear();
                     var doc = await web.LoadFromWebAsync("http://www.oasa.gr/newscat.php?id=anak&lang=el").ConfigureAwait(false);
                     // Reloads the document with only the main column, so the later id lookup
                     // searches inside that column.
@@ -37,6 +39,9 @@ namespace Belvitra.Core.Services
                     for (int i = 0; i < 50 && i < node.Count; i++)
                     {
                         var li = node[i];
+                        // An item without a link has no article to open and is left out.
+                        if (li.Element("a") == null)
+                            continue;
                         // Link is the page-relative href, which GetNewsAsync adds to the site
                         // root.
                         News.Add(new NewsData { Content = li.Element("a").InnerText, Link = li.Element("a").GetAttributeValue("href", "") });
@@ -46,7 +51,7 @@ namespace Belvitra.Core.Services
                 }
                 catch (Exception)
                 {
-
+                    await Task.Delay(500).ConfigureAwait(false);
                     continue;
                 }
             }

@@ -20,10 +20,19 @@ namespace Belvitra.Core.Services
             if (storage != null)
             {
                 // The key is set before the check because the storage object is shared, and
-                // DataExistsAsync looks up its current Key.
-                storage.Key = key;
-                if (await storage.DataExistsAsync<T>().ConfigureAwait(false))
-                    return JsonService.TryDeserialize<T>(storage.SerializedCachedData, out var temp) ? temp : null;
+                // DataExistsAsync looks up its current Key; the lock keeps other callers from
+                // changing it until the cached data is read.
+                await StorageLock.WaitAsync().ConfigureAwait(false);
+                try
+                {
+                    storage.Key = key;
+                    if (await storage.DataExistsAsync<T>().ConfigureAwait(false))
+                        return JsonService.TryDeserialize<T>(storage.SerializedCachedData, out var temp) ? temp : null;
+                }
+                finally
+                {
+                    StorageLock.Release();
+                }
             }
 
             bool success = false;
@@ -48,8 +57,16 @@ namespace Belvitra.Core.Services
                     {
                         // Set again because another caller may have changed the shared Key while
                         // the request was running.
-                        storage.Key = key;
-                        await storage.CacheDataAsync(data).ConfigureAwait(false);
+                        await StorageLock.WaitAsync().ConfigureAwait(false);
+                        try
+                        {
+                            storage.Key = key;
+                            await storage.CacheDataAsync(data).ConfigureAwait(false);
+                        }
+                        finally
+                        {
+                            StorageLock.Release();
+                        }
                     }
                     return data;
                 }
@@ -66,5 +83,10 @@ namespace Belvitra.Core.Services
         /// A single shared HttpClient is reused for all requests rather than created per call.
         /// </summary>
         static readonly HttpClient Http = new HttpClient();
+
+        /// <summary>
+        /// Held while the shared storage's Key is set and used.
+        /// </summary>
+        internal static readonly SemaphoreSlim StorageLock = new SemaphoreSlim(1, 1);
     }
 }

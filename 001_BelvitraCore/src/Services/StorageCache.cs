@@ -53,8 +53,8 @@ namespace Belvitra.Core.Services
 				return true;
 			}
 
-			// If older than a month, we need to refresh data.
-			if (DateTime.Today.Month - cache.Date.Month != 0)
+			// If a month old or older, we need to refresh data.
+			if (cache.Date.AddMonths(1) <= DateTime.Today)
 				return false;
 
 			SerializedCachedData = cache.SerializedData;

@@ -65,8 +65,18 @@ namespace Belvitra.Core.ViewModels
             // Each visit gets a fresh token source, because OnNavigatingFrom cancels the previous
             // one.
             cts = new CancellationTokenSource();
+            var previousLineCode = Parameter?.line_code;
             Parameter = OpenExtensions.Core.Services.JsonService.Deserialize<Line>(parameter.ToString());
             SimpleMessenger.Default.Send(new Title($"{Parameter.line_id}: {Parameter.Description}"));
+            // Another line than the one shown before starts with empty lists.
+            if (previousLineCode != null && previousLineCode != Parameter.line_code)
+            {
+                RouteDetails.Clear();
+                StopsList.Clear();
+                ScheduleDays.Clear();
+                StartPointTimes.Clear();
+                EndPointTimes.Clear();
+            }
             // The fetch is skipped when the collection is already filled, so returning to the page
             // reuses the earlier results.
             if (RouteDetails.Count == 0)

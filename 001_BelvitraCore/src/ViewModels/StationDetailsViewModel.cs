@@ -48,10 +48,14 @@ namespace Belvitra.Core.ViewModels
         public async Task InitializeAsync(object parameter)
         {
             cts = new CancellationTokenSource();
+            var previousStopCode = StopParameter?.StopCode;
             StopParameter = OpenExtensions.Core.Services.JsonService.Deserialize<Stop>(parameter.ToString());
             SimpleMessenger.Default.Send(new Title(StopParameter.Description));
 
 
+            // Another stop than the one shown before starts with an empty list.
+            if (previousStopCode != null && previousStopCode != StopParameter.StopCode)
+                Buses.Clear();
             // Buses are loaded only when the list is empty, so coming back keeps them and the
             // periodic update fills in the times.
             if (Buses.Count == 0)
