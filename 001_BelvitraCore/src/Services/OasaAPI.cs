@@ -77,7 +77,7 @@ namespace Belvitra.Core.Services
             try
             {
                 cache.Key = "webGetLinesWithMLInfo";
-                await StorageCache.CacheDataAsync(Lines).ConfigureAwait(false);
+                await cache.CacheDataAsync(Lines).ConfigureAwait(false);
             }
             finally
             {
