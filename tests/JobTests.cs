@@ -122,7 +122,7 @@ namespace Belvitra.Tests
             var screen = app.Run("menu settings");
             Assert.Matches(@"sliding_tabs:\n +\[0\] General  <\n +\[1\] Changelog", screen);
             Assert.Contains($"version: {SettingsResources.AppVersion} 1.0", screen);
-            Assert.Contains("descriptionWebView: Belvitra", screen);
+            Assert.Matches("descriptionWebView: Belvitra (Γραμμές|Lines),", screen);
             Assert.Contains("1.0", app.Run("tap sliding_tabs 1").Split("markdownWebView: ")[1]);
 
             Assert.Contains("== dialog [ok: OK] [cancel: Cancel] ==", app.Run("tap sliding_tabs 0", "tap stime"));

@@ -54,7 +54,7 @@ namespace Belvitra.Droid
                                                         .BigText(e.Exception.Message);
 
             Notification notification = new NotificationCompat.Builder(this, "Default")
-                                        .SetContentTitle(e.Exception.TargetSite.Name)
+                                        .SetContentTitle(e.Exception.TargetSite?.Name)
                                         .SetSmallIcon(Resource.Drawable.ic_launcher_foreground)
                                         .SetStyle(textStyle)
                                         .Build();

@@ -33,10 +33,11 @@ using Toolbar = Android.Support.V7.Widget.Toolbar;
 namespace Belvitra.Droid
 {
     /// <summary>
-    /// Orientation changes are delivered to this activity instead of recreating it, so the handlers
-    /// and messenger registrations made in OnLaunchAsync are not set up again on rotation.
+    /// Orientation and screen size changes are delivered to this activity instead of recreating it,
+    /// so the handlers and messenger registrations made in OnLaunchAsync are not set up again on
+    /// rotation.
     /// </summary>
-    [Activity(MainLauncher = true, ConfigurationChanges = ConfigChanges.Orientation)]
+    [Activity(MainLauncher = true, ConfigurationChanges = ConfigChanges.Orientation | ConfigChanges.ScreenSize)]
     public class Shell : FragmentNavigationActivity
     {
         public override Task OnLaunchAsync(Android.OS.Bundle savedInstanceState)

@@ -120,6 +120,7 @@ namespace Android.Support.V4.View
 					if (!pages.ContainsKey(i))
 					{
 						pages[i] = adapter.GetItem(i);
+						pages[i].ParentFragment = adapter.Manager.Parent;
 						pages[i].Attach(adapter.Manager.Activity, this);
 					}
 			}
@@ -204,7 +205,8 @@ namespace Android.Support.V4.App
 		public Context Context => Activity;
 		public View View { get; private set; }
 		public string Tag { get; internal set; }
-		public FragmentManager ChildFragmentManager => child ?? (child = new FragmentManager(Activity, () => View));
+		public Fragment ParentFragment { get; internal set; }
+		public FragmentManager ChildFragmentManager => child ?? (child = new FragmentManager(Activity, () => View, this));
 
 		public virtual void OnCreate(Bundle savedInstanceState) { }
 		public virtual View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState) => null;
@@ -231,10 +233,12 @@ namespace Android.Support.V4.App
 	{
 		internal readonly FragmentActivity Activity;
 		internal readonly Func<View> Root;
-		internal FragmentManager(FragmentActivity activity, Func<View> root)
+		internal readonly Fragment Parent;
+		internal FragmentManager(FragmentActivity activity, Func<View> root, Fragment parent = null)
 		{
 			Activity = activity;
 			Root = root;
+			Parent = parent;
 		}
 
 		public FragmentTransaction BeginTransaction() => new FragmentTransaction(this);
@@ -252,6 +256,7 @@ namespace Android.Support.V4.App
 			steps.Add(() =>
 			{
 				var container = Manager.Root().FindViewById<ViewGroup>(containerViewId);
+				fragment.ParentFragment = Manager.Parent;
 				var view = fragment.Attach(Manager.Activity, container);
 				container.RemoveAllViews();
 				container.AddView(view);

@@ -333,7 +333,7 @@ namespace Android.Webkit
 		public WebView(Context context) : base(context) { }
 		public WebView(Context context, IAttributeSet attrs) : base(context, attrs) { }
 
-		public void LoadData(string data, string mimeType, string encoding) => shown = data;
+		public void LoadDataWithBaseURL(string baseUrl, string data, string mimeType, string encoding, string historyUrl) => shown = data;
 		public void LoadUrl(string url) => shown = url;
 
 		// The page's text, its markup left out.

@@ -23,7 +23,7 @@ namespace Belvitra.Droid.Controls
 		{
 			var style = $"body{{{Css("background-color", BackgroundColor)}{Css("color", ForegroundColor)}}} a{{{Css("color", LinkForegroundColor)}}} "
 				+ $"h1{{font-size:{Header1FontSize}px}} h2{{font-size:{Header2FontSize}px}}";
-			LoadData($"<html><head><style>{style}</style></head><body>{Markdown.ToHtml(markdown)}</body></html>", "text/html", "UTF-8");
+			LoadDataWithBaseURL(null, $"<html><head><style>{style}</style></head><body>{Markdown.ToHtml(markdown)}</body></html>", "text/html", "UTF-8", null);
 		}
 
 		static string Css(string property, Color? color) => color is Color c ? $"{property}:#{c.R:X2}{c.G:X2}{c.B:X2};" : "";

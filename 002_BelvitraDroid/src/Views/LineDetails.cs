@@ -26,8 +26,9 @@ namespace Belvitra.Droid.Views
 		readonly LineDetailsViewModel VM = Belvitra.Core.App.Container.Resolve<LineDetailsViewModel>();
 
 		/// <summary>
-		/// Needs VM set before the framework calls OnCreate, because both adapters are built from
-		/// the view model's collections there.
+		/// Needs VM before the framework calls OnCreate, because both adapters are built from the
+		/// view model's collections there: GetPage sets it, and a fragment that the framework
+		/// recreates takes it from the LineDetails that hosts it.
 		/// </summary>
 		internal class LineFragment : Android.Support.V4.App.Fragment
 		{
@@ -39,6 +40,7 @@ namespace Belvitra.Droid.Views
 			public override void OnCreate(Android.OS.Bundle savedInstanceState)
 			{
 				base.OnCreate(savedInstanceState);
+				VM = VM ?? ((LineDetails)ParentFragment).VM;
 				// Adapters are built once in OnCreate and attached again in each OnCreateView, so
 				// a recreated view reuses them rather than rebuilding.
 				RouteDetailsRvAdapter = VM.RouteDetails.GetRecyclerAdapter((holder, item, position) =>
@@ -114,6 +116,7 @@ namespace Belvitra.Droid.Views
 				}
 
 				base.OnCreate(savedInstanceState);
+				VM = VM ?? ((LineDetails)ParentFragment).VM;
 				// Subscribed before the adapter exists; this relies on the first change arriving
 				// after the adapter field below is assigned.
 				VM.ScheduleDays.CollectionChanged += updateShceduleDays;

@@ -40,7 +40,7 @@ namespace Belvitra.Droid.Views
 						return;
 					}
 					var webView = new Android.Webkit.WebView(Context);
-					webView.LoadData(Markdown_content, "text/html", "UTF-8");
+					webView.LoadDataWithBaseURL(null, Markdown_content, "text/html", "UTF-8", null);
 					new Android.Support.V7.App.AlertDialog
 					.Builder(Context)
 					.SetView(webView)

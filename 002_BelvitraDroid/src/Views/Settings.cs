@@ -69,6 +69,9 @@ namespace Belvitra.Droid.Views
 
 			public override Android.Views.View OnCreateView(Android.Views.LayoutInflater inflater, Android.Views.ViewGroup container, Android.OS.Bundle savedInstanceState)
 			{
+				// GetPage sets the view model; a fragment that the framework recreates takes it from
+				// the Settings page that hosts it.
+				viewModel = viewModel ?? ((Settings)ParentFragment).viewModel;
 				var root =  inflater.Inflate(Resource.Layout.settings_general_layout, container, false);
 				SetThemeSwitch(root);
 
