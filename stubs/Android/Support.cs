@@ -120,8 +120,7 @@ namespace Android.Support.V4.View
 					if (!pages.ContainsKey(i))
 					{
 						pages[i] = adapter.GetItem(i);
-						pages[i].ParentFragment = adapter.Manager.Parent;
-						pages[i].Attach(adapter.Manager.Activity, this);
+						pages[i].Attach(adapter.Manager, this);
 					}
 			}
 		}
@@ -205,17 +204,19 @@ namespace Android.Support.V4.App
 		public Context Context => Activity;
 		public View View { get; private set; }
 		public string Tag { get; internal set; }
-		public Fragment ParentFragment { get; internal set; }
+		public Fragment ParentFragment { get; private set; }
 		public FragmentManager ChildFragmentManager => child ?? (child = new FragmentManager(Activity, () => View, this));
 
 		public virtual void OnCreate(Bundle savedInstanceState) { }
 		public virtual View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState) => null;
 		public string GetString(int resId) => Activity.GetString(resId);
 
-		// OnCreate runs once for each activity the fragment joins; the view is kept while it stays
-		// in the same one, unless a new one is asked for.
-		internal View Attach(FragmentActivity activity, ViewGroup container, bool newView = false)
+		// OnCreate runs once for each activity the fragment joins, with the manager's fragment as
+		// its parent; the view is kept while it stays in the same one, unless a new one is asked for.
+		internal View Attach(FragmentManager manager, ViewGroup container, bool newView = false)
 		{
+			var activity = manager.Activity;
+			ParentFragment = manager.Parent;
 			if (Activity != activity)
 			{
 				Activity = activity;
@@ -256,8 +257,7 @@ namespace Android.Support.V4.App
 			steps.Add(() =>
 			{
 				var container = Manager.Root().FindViewById<ViewGroup>(containerViewId);
-				fragment.ParentFragment = Manager.Parent;
-				var view = fragment.Attach(Manager.Activity, container);
+				var view = fragment.Attach(Manager, container);
 				container.RemoveAllViews();
 				container.AddView(view);
 			});
@@ -283,7 +283,7 @@ namespace Android.Support.V4.App
 		public void Show(FragmentTransaction transaction, string tag)
 		{
 			Tag = tag;
-			Attach(transaction.Manager.Activity, null, true);
+			Attach(transaction.Manager, null, true);
 			Host.Current.Dialogs.Add(this);
 		}
 
